@@ -22,7 +22,6 @@ using FFImageLoading.Extensions;
 using static System.Net.Mime.MediaTypeNames;
 using System.Data;
 using static Android.Widget.TextView;
-using static Java.Text.Normalizer;
 using static LoginWithGoogle.Healpers.DataListener;
 
 namespace DrataRel

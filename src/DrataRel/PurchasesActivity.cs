@@ -12,12 +12,7 @@ using Android;
 using Android.Net;
 using Xamarin.Essentials;
 using Android.Graphics;
-using Android.Animation;
-using Android.Database;
-using Android.Provider;
-using Android.Database.Sqlite;
 using FFImageLoading;
-using static DrataRel.ChatMessages;
 using static DrataRel.PurchasesActivity;
 
 
