@@ -34,6 +34,9 @@ namespace DrataRel.Tests
 		protected static T Find<T>(int id, int n = 1) where T : View
 			=> (T)Device.Current.Content.Descendants().Where(v => v.Id == id).ElementAt(n - 1);
 
+		protected static IEnumerable<string> Texts(int id)
+			=> Device.Current.Content.Descendants().Where(v => v.Id == id).Select(v => ((TextView)v).Text);
+
 		protected static void Tap(int id, int n = 1)
 		{
 			Find<View>(id, n).PerformClick();
