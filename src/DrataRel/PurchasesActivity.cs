@@ -46,6 +46,10 @@ namespace DrataRel
             }
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.activity_purchases);
+            FindViewById<Button>(Resource.Id.payOmm).Click += PayOmm_Click;
+            FindViewById<Button>(Resource.Id.payMtn).Click += PayMtn_Click;
+            FindViewById<EditText>(Resource.Id.amountEntry).TextChanged += (s, e) => int.TryParse(e.Text.ToString(), out Amount);
+            FindViewById<EditText>(Resource.Id.currencyEntry).TextChanged += (s, e) => int.TryParse(e.Text.ToString(), out Currency);
         }
 
         /// <summary>

@@ -26,6 +26,7 @@ namespace LoginWithGoogle.Healpers
 		{
 			if (snapshot.Value is not null)
 			{
+				userList.Clear();
 				foreach (var dataSnapshot in snapshot.Children.ToEnumerable())
 				{
 					var user = MapToUser(dataSnapshot);
