@@ -82,7 +82,7 @@ void Show()
 			int drawable => " image: " + Name(typeof(Resource.Drawable), drawable),
 			_ => ""
 		};
-		Console.WriteLine($"  {Name(typeof(Resource.Id), view.Id)} {view.GetType().Name} {view.Visibility}{text}{image}");
+		Console.WriteLine($"  {Name(typeof(Resource.Id), view.Id)}{text} {view.Visibility}{image}");
 	}
 	Console.WriteLine();
 }
