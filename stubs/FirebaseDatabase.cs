@@ -74,6 +74,17 @@ namespace Firebase.Database
 
 		public void RemoveValue() => SetValue(null);
 
+		/// <summary>Runs the handler on the value as it is now and sets what it leaves, as one step; tells the handler through the main-thread queue.</summary>
+		public void RunTransaction(Transaction.IHandler handler)
+		{
+			var data = new MutableData { Value = FirebaseDatabase.Get(FirebaseDatabase.Root, path) };
+			var committed = handler.DoTransaction(data).Committed;
+			if (committed)
+				SetValue(data.Value);
+			var snapshot = new DataSnapshot(path.LastOrDefault(), FirebaseDatabase.Get(FirebaseDatabase.Root, path));
+			Device.Post(() => handler.OnComplete(null, committed, snapshot));
+		}
+
 		/// <summary>Sets a string, int, long, double or bool, or a whole subtree from a dictionary or a JSON object.</summary>
 		public void SetValue(object value)
 		{
@@ -115,6 +126,25 @@ namespace Firebase.Database
 				tree[key] = value;
 			return tree.Count == 0 ? null : tree;
 		}
+	}
+
+	public static class Transaction
+	{
+		public interface IHandler
+		{
+			Result DoTransaction(MutableData currentData);
+			void OnComplete(DatabaseError error, bool committed, DataSnapshot currentData);
+		}
+
+		public class Result { internal bool Committed; }
+
+		public static Result Success(MutableData data) => new Result { Committed = true };
+	}
+
+	/// <summary>A leaf's value for a transaction to read and set.</summary>
+	public class MutableData
+	{
+		public object Value { get; set; }
 	}
 
 	public class DataSnapshot

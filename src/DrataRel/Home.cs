@@ -144,7 +144,7 @@ namespace DrataRel
 						}
 						else
 						{
-                            FirebaseDatabase.Instance.GetReference("settings").Child("notifications").Child(keys).Child("count").SetValue((int.Parse(count) + 1).ToString());
+                            FirebaseDatabase.Instance.GetReference("settings").Child("notifications").Child(keys).Child("count").RunTransaction(new LikeCount { likesCount = likesCount });
 							FirebaseDatabase.Instance.GetReference("users").Child(MainActivity.firebaseAuth.CurrentUser.Uid.ToString()).Child("keys").Push().Child("key").SetValue(keys);
 							userKeys.Add(new Keys { key = keys });
 
@@ -193,5 +193,24 @@ namespace DrataRel
 	public class Keys
 	{
 		public string key { get; set; }
+	}
+
+	// Adds the like to the count as it is on the server, so likes given since the feed loaded are kept
+	public class LikeCount : Java.Lang.Object, Transaction.IHandler
+	{
+		public TextView likesCount;
+
+		public Transaction.Result DoTransaction(MutableData currentData)
+		{
+			int.TryParse(currentData.Value?.ToString(), out int count);
+			currentData.Value = (count + 1).ToString();
+			return Transaction.Success(currentData);
+		}
+
+		public void OnComplete(DatabaseError error, bool committed, DataSnapshot currentData)
+		{
+			if (committed)
+				likesCount.Text = currentData.GetValue(true).ToString();
+		}
 	}
 }

@@ -42,6 +42,19 @@ namespace DrataRel.Tests
 		}
 
 		[Fact]
+		public void A_like_adds_to_the_likes_others_gave_since_the_feed_loaded()
+		{
+			Seed("settings/notifications/n1", Post);
+			Start(Resource.Id.homeBtn);
+			Seed("settings/notifications/n1/count", "\"6\"");
+			Device.Drain();
+			Tap(Resource.Id.likes);
+
+			Assert.Equal("7", Read("settings/notifications/n1/count").Value);
+			Assert.Equal("7", Find<TextView>(Resource.Id.likesCount).Text);
+		}
+
+		[Fact]
 		public void A_post_liked_before_the_start_is_not_liked_again()
 		{
 			Seed("settings/notifications/n1", Post);
