@@ -78,11 +78,10 @@ namespace Firebase.Database
 		public void RunTransaction(Transaction.IHandler handler)
 		{
 			var data = new MutableData { Value = FirebaseDatabase.Get(FirebaseDatabase.Root, path) };
-			var committed = handler.DoTransaction(data).Committed;
-			if (committed)
-				SetValue(data.Value);
+			handler.DoTransaction(data);
+			SetValue(data.Value);
 			var snapshot = new DataSnapshot(path.LastOrDefault(), FirebaseDatabase.Get(FirebaseDatabase.Root, path));
-			Device.Post(() => handler.OnComplete(null, committed, snapshot));
+			Device.Post(() => handler.OnComplete(null, true, snapshot));
 		}
 
 		/// <summary>Sets a string, int, long, double or bool, or a whole subtree from a dictionary or a JSON object.</summary>
@@ -136,9 +135,9 @@ namespace Firebase.Database
 			void OnComplete(DatabaseError error, bool committed, DataSnapshot currentData);
 		}
 
-		public class Result { internal bool Committed; }
+		public class Result { }
 
-		public static Result Success(MutableData data) => new Result { Committed = true };
+		public static Result Success(MutableData data) => new Result();
 	}
 
 	/// <summary>A leaf's value for a transaction to read and set.</summary>
