@@ -22,7 +22,7 @@ using FFImageLoading.Extensions;
 using static System.Net.Mime.MediaTypeNames;
 using System.Data;
 using static Android.Widget.TextView;
-using static LoginWithGoogle.Healpers.DataListener;
+using static LoginWithGoogle.Helpers.DataListener;
 
 namespace DrataRel
 {

@@ -12,7 +12,7 @@ using Firebase.Database;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static LoginWithGoogle.Healpers.DataListener;
+using static LoginWithGoogle.Helpers.DataListener;
 
 namespace DrataRel
 {

@@ -3,7 +3,7 @@ using Android.OS;
 using Android.Widget;
 using Firebase.Auth;
 using Firebase.Database;
-using LoginWithGoogle.Healpers;
+using LoginWithGoogle.Helpers;
 using System.Collections.Generic;
 using System.Linq;
 

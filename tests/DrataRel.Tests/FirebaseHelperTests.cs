@@ -1,7 +1,6 @@
 using Android.App;
 using Firebase;
 using Firebase.Database;
-using LoginWithGoogle.Healpers;
 using LoginWithGoogle.Helpers;
 
 namespace DrataRel.Tests

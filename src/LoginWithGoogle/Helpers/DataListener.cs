@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using DrataRel;
 
-namespace LoginWithGoogle.Healpers
+namespace LoginWithGoogle.Helpers
 {
     public class DataListener : Java.Lang.Object, IValueEventListener
 	{

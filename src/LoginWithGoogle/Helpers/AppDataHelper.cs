@@ -3,7 +3,7 @@ using Android.Content;
 using Firebase;
 using Firebase.Database;
 
-namespace LoginWithGoogle.Healpers
+namespace LoginWithGoogle.Helpers
 {
     public static class AppDataHelper
 	{
