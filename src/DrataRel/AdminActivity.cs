@@ -263,7 +263,7 @@ namespace DrataRel
 					ImageArray = File.ReadAllBytes(photo.Path);
 
 					var bitmap = Android.Graphics.BitmapFactory.DecodeByteArray(ImageArray, 0, ImageArray.Length);
-					downloadUrl = await UmpladImage(ImageArray);
+					downloadUrl = await UploadImage(ImageArray);
 				}
 			}
 			catch (Exception) { }
@@ -289,7 +289,7 @@ namespace DrataRel
 					ImageArray = File.ReadAllBytes(photo.Path);
 					// Convert the byte array to a Bitmap
 					var bitmap = Android.Graphics.BitmapFactory.DecodeByteArray(ImageArray, 0, ImageArray.Length);
-					downloadUrl = await UmpladImage(ImageArray);
+					downloadUrl = await UploadImage(ImageArray);
 				}
 			}
 			catch (Exception) { }
@@ -299,7 +299,7 @@ namespace DrataRel
 		{
 			// Upload byte array to Firebase Storage
 
-				downloadUrl = await UmpladImage(ImageArray);
+				downloadUrl = await UploadImage(ImageArray);
 		}
 
 
@@ -338,7 +338,7 @@ namespace DrataRel
 			clipboardManager.PrimaryClip = clipData;
 		}
 
-		private async Task<string?> UmpladImage(byte[] imageArray)
+		private async Task<string?> UploadImage(byte[] imageArray)
 		{
 			try
 			{
