@@ -31,7 +31,7 @@ namespace DrataRel
 	public class AdminActivity : Android.App.Activity, IValueEventListener
 	{
 
-		EditText searchText, title, body, momoText, idEntry;
+		EditText searchText, title, body, momoText, versionEntry;
 		EditText urlTextView;
 		TextView userName, userEmail, userUid;
 		Button send, weekly, monthly, done;
@@ -55,7 +55,7 @@ namespace DrataRel
 			base.OnCreate(savedInstanceState);
 			SetContentView(Resource.Layout.admin_layout);
 			searchText = FindViewById<EditText>(Resource.Id.searchText);
-			idEntry = FindViewById<EditText>(Resource.Id.update_Entry);
+			versionEntry = FindViewById<EditText>(Resource.Id.update_Entry);
 			momoText = FindViewById<EditText>(Resource.Id.momoEntry);
 			title = FindViewById<EditText>(Resource.Id.notifyTitle);
 			body = FindViewById<EditText>(Resource.Id.notifyBody);
@@ -91,7 +91,7 @@ namespace DrataRel
 		{
 			try
 			{
-				int versionNum = int.Parse(idEntry.Text);
+				int versionNum = int.Parse(versionEntry.Text);
 				FirebaseDatabase database = FirebaseDatabase.Instance;
 				DatabaseReference databaseReference = database.GetReference("settings");
 
@@ -125,12 +125,12 @@ namespace DrataRel
 			try
 			{
 				currentDateTime = DateTime.Now;
-				string paymentTimeIdEntryString = momoText.Text.ToString();
+				string mobileMoneyId = momoText.Text.ToString();
 				string selectedUserUidString = selectedUser.Uid.ToString();
 
-				if (paymentTimeIdEntryString == "")
+				if (mobileMoneyId == "")
 				{
-					paymentTimeIdEntryString = "empty";
+					mobileMoneyId = "empty";
 				}
 				newExpirationDate = CalculateNextBillingDate(currentDateTime, weeklyDays);
 				string currentDate = currentDateTime.ToString("yyyy-MM-dd");
@@ -154,7 +154,7 @@ namespace DrataRel
 				historyData.Child("Date").SetValue(currentDate);
 				historyData.Child("Time").SetValue(currentTime);
 				historyData.Child("Note").SetValue(noteText);
-				historyData.Child("MobileMoneyID").SetValue(paymentTimeIdEntryString);
+				historyData.Child("MobileMoneyID").SetValue(mobileMoneyId);
 
 
 				Toast.MakeText(this, "Subscription Update Done!", ToastLength.Short).Show();
@@ -172,12 +172,12 @@ namespace DrataRel
 			try
 			{
 				currentDateTime = DateTime.Now;
-				string paymentTimeIdEntryString = momoText.Text.ToString();
+				string mobileMoneyId = momoText.Text.ToString();
 				string selectedUserUidString = selectedUser.Uid.ToString();
 
-				if (paymentTimeIdEntryString == "")
+				if (mobileMoneyId == "")
 				{
-					paymentTimeIdEntryString = "empty";
+					mobileMoneyId = "empty";
 				}
 				newExpirationDate = CalculateNextBillingDate(currentDateTime, monthlyDays);
 				string currentDate = currentDateTime.ToString("yyyy-MM-dd");
@@ -201,7 +201,7 @@ namespace DrataRel
 				historyData.Child("Date").SetValue(currentDate);
 				historyData.Child("Time").SetValue(currentTime);
 				historyData.Child("Note").SetValue(noteText);
-				historyData.Child("MobileMoneyID").SetValue(paymentTimeIdEntryString);
+				historyData.Child("MobileMoneyID").SetValue(mobileMoneyId);
 
 
 				Toast.MakeText(this, "Subscription Update Done!", ToastLength.Short).Show();
@@ -352,19 +352,19 @@ namespace DrataRel
 	.Child("users/" + Uid + "/photos")
 	.Child($"{Guid.NewGuid()}.jpg")
 	.PutAsync(stream);
-					var downloadUrlTask = await task;
-					if (downloadUrlTask != null)
+					var uploadedUrl = await task;
+					if (uploadedUrl != null)
 					{
-						System.Console.WriteLine($"Download URL: {downloadUrlTask}");
+						System.Console.WriteLine($"Download URL: {uploadedUrl}");
 						uploadProgress.Indeterminate = false;
 
 						uploadProgress.Visibility = ViewStates.Gone;
 
-						LoadImage(downloadUrlTask, imagePre);
+						LoadImage(uploadedUrl, imagePre);
 						deletePre.Visibility = ViewStates.Visible;
 					}
 
-					return downloadUrlTask;
+					return uploadedUrl;
 				}
 
 			}
