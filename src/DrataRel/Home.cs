@@ -65,21 +65,21 @@ namespace DrataRel
 				if (snapshot.HasChild("notifications") && !loaded)
 				{
 					notificationMsg.Clear();
-					// Node A exists in the dataSnapshot
+					// The notifications node exists in the snapshot
 					DataSnapshot notificationSnapshot = snapshot.Child("notifications");
 
 					if (notificationSnapshot != null && notificationSnapshot.Exists())
 					{
-						// Iterate over the child nodes of node A
-						foreach (DataSnapshot userSnapshot in notificationSnapshot.Children.ToEnumerable())
+						// Iterate over each notification
+						foreach (DataSnapshot itemSnapshot in notificationSnapshot.Children.ToEnumerable())
 						{
-							// Access the values of each user ID
-							string imageUrl = userSnapshot.Child("imageUrl")?.GetValue(true)?.ToString();
-							string title = userSnapshot.Child("title")?.GetValue(true)?.ToString();
-							string body = userSnapshot.Child("body")?.GetValue(true)?.ToString();
-							string date = userSnapshot.Child("date")?.GetValue(true)?.ToString();
-							string count = userSnapshot.Child("count")?.GetValue(true)?.ToString();
-                           string key = userSnapshot.Key;
+							// Read the values of each notification
+							string imageUrl = itemSnapshot.Child("imageUrl")?.GetValue(true)?.ToString();
+							string title = itemSnapshot.Child("title")?.GetValue(true)?.ToString();
+							string body = itemSnapshot.Child("body")?.GetValue(true)?.ToString();
+							string date = itemSnapshot.Child("date")?.GetValue(true)?.ToString();
+							string count = itemSnapshot.Child("count")?.GetValue(true)?.ToString();
+                           string key = itemSnapshot.Key;
 
 
                             // If all values are non-null, create the dictionary
@@ -121,7 +121,7 @@ namespace DrataRel
 				var body = notification["body"];
 				var date = notification["date"];
 				var count = notification["count"];
-				var keys = notification["key"];
+				var notificationKey = notification["key"];
 
                 try
 				{
@@ -137,16 +137,16 @@ namespace DrataRel
 
 					likes.Click += delegate
 					{
-						if (userKeys.Any(k => k.key == keys))
+						if (userKeys.Any(k => k.key == notificationKey))
 						{
 							// Toast indicating the post was already liked
 							Toast.MakeText(this, "You Already Liked This Post", ToastLength.Short).Show();
 						}
 						else
 						{
-                            FirebaseDatabase.Instance.GetReference("settings").Child("notifications").Child(keys).Child("count").RunTransaction(new LikeCount { likesCount = likesCount });
-							FirebaseDatabase.Instance.GetReference("users").Child(MainActivity.firebaseAuth.CurrentUser.Uid.ToString()).Child("keys").Push().Child("key").SetValue(keys);
-							userKeys.Add(new Keys { key = keys });
+                            FirebaseDatabase.Instance.GetReference("settings").Child("notifications").Child(notificationKey).Child("count").RunTransaction(new LikeCount { likesCount = likesCount });
+							FirebaseDatabase.Instance.GetReference("users").Child(MainActivity.firebaseAuth.CurrentUser.Uid.ToString()).Child("keys").Push().Child("key").SetValue(notificationKey);
+							userKeys.Add(new Keys { key = notificationKey });
 
 							likesCount.Text = (int.Parse(count) + 1).ToString();
 							// Toast indicating the like has been added
