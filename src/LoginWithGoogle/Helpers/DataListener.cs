@@ -53,9 +53,9 @@ namespace LoginWithGoogle.Helpers
 
 		public void Create()
 		{
-			var auth = AppDataHelper.GetDatabase()
+			var usersReference = AppDataHelper.GetDatabase()
 					.GetReference("users");
-			auth.AddValueEventListener(this);
+			usersReference.AddValueEventListener(this);
 		}
 
 	}
