@@ -35,8 +35,8 @@ namespace DrataRel
         {
             // The night bits of UiMode pick the theme; SetTheme must run before base.OnCreate and
             // SetContentView so the layout inflates with it.
-            if (((int)Resources.Configuration.UiMode & (int)UiMode.NightMask)
-                == (int)UiMode.NightYes)
+            if ((Resources.Configuration.UiMode & UiMode.NightMask)
+                == UiMode.NightYes)
             {
                 SetTheme(Resource.Style.MyDarkTheme);
             }
